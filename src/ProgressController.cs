@@ -174,7 +174,7 @@ public class ProgressController : MonoBehaviour
 		if (File.Exists(getProgressFileName())) {
 			try {
 				BinaryFormatter bf = new BinaryFormatter();
-				FileStream file = File.Open(getProgressFileName(), FileMode.Open);
+				using FileStream file = File.Open(getProgressFileName(), FileMode.Open);
 				progress = (ProgressContainer) bf.Deserialize(file);
 				file.Close();
 			} catch (Exception e) {
@@ -261,7 +261,7 @@ public class ProgressController : MonoBehaviour
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Open(getStatsFileName(), FileMode.Open);
+                using FileStream file = File.Open(getStatsFileName(), FileMode.Open);
                 stats = (LocalStatistics)bf.Deserialize(file);
                 file.Close();
             }
