@@ -68,7 +68,7 @@ public class GameOverCanvasBehaviour : MonoBehaviour {
 			finishedIncreasingColours= true;
 			colorScore.GetComponent <Text> ().text = string.Empty + (int)displayedColours;
 		} else if (!finishedIncreasingColours && displayedColours < targetColours) {
-			displayedColours += scoreIncreaseSpeed * Time.deltaTime*(4 * (targetColours-displayedColours)/targetScore + 0.01f);
+			displayedColours += colourIncreaseSpeed * Time.deltaTime*(4 * (targetColours-displayedColours)/targetColours + 0.01f);
 			colorScore.GetComponent <Text> ().text = string.Empty + (int)displayedColours;
 		}
 
@@ -82,7 +82,7 @@ public class GameOverCanvasBehaviour : MonoBehaviour {
 			displayedColours = 0;
 			finishedIncreasingScore = false;
 			finishedIncreasingColours = true;
-			scoreIncreaseSpeed = targetScore / (Mathf.Log10 (targetScore) - 1);
+			scoreIncreaseSpeed = targetScore / Mathf.Max (Mathf.Log10 (targetScore) - 1, 1);
 			score.GetComponent <Text> ().text = "0";
 			colorScore.GetComponent <Text> ().text = "-";
 

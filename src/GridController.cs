@@ -74,7 +74,7 @@ public class GridController : MonoBehaviour {
 		// The array is always allocated at the maximum size, so increaseBoardSize only widens the
 		// live region and never reallocates; width and height must stay at or below maxWidth and
 		// maxHeight, or indexing throws.
-		grid = new Cube[maxWidth, maxHeight];
+		grid = new Cube[maxHeight, maxWidth];
 
 		// The truncating cast rounds down, so with the default 2x2 board and a fill of 0.1 this
 		// gives (int)0.4 = 0 starting cubes, and firstCube stays null.

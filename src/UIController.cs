@@ -141,10 +141,11 @@ public class UIController : MonoBehaviour
 		// on a portrait screen, e.g. 1080x1920 gives a padding of 420.
 		Texture2D screenTexture = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, true);
 		var padding = (Screen.height - Screen.width) / 2;
-		screenTexture.ReadPixels(new Rect(0, padding, Screen.width, Screen.height - padding), 0, 0);
+		screenTexture.ReadPixels(new Rect(0, padding, Screen.width, Screen.width), 0, 0);
 		screenTexture.Apply();
 
 		byte[] dataToSave = screenTexture.EncodeToPNG();
+		Destroy(screenTexture);
 
 		var path = Application.persistentDataPath;
 		var destination = Path.Combine(path, "MyFinalBoard.png");

@@ -20,10 +20,12 @@ namespace UnityEngine
 			return ((GameObject)original).copy();
 		}
 
-		/// <summary>Takes effect at the end of the frame.</summary>
+		/// <summary>Takes effect at the end of the frame; a texture holds nothing to free.</summary>
 		public static void Destroy(Object obj)
 		{
-			Engine.toDestroy.Add((GameObject)obj);
+			if (obj is GameObject) {
+				Engine.toDestroy.Add((GameObject)obj);
+			}
 		}
 	}
 

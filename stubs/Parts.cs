@@ -74,8 +74,14 @@ namespace UnityEngine
 			this.height = height;
 		}
 
+		/// <summary>Nothing is rendered, so nothing is read; a rect that reaches past the screen or
+		/// the texture is reported, as the engine does.</summary>
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
+			if (source.x < 0 || source.y < 0 || source.x + source.width > Screen.width || source.y + source.height > Screen.height
+				|| destX + source.width > width || destY + source.height > height) {
+				Debug.Log("ReadPixels: reading pixels out of bounds");
+			}
 		}
 
 		public void Apply()

@@ -96,6 +96,8 @@ namespace UnityEngine
 	{
 		public static int Min(int a, int b) { return Math.Min(a, b); }
 
+		public static float Max(float a, float b) { return Math.Max(a, b); }
+
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 
 		public static float Round(float f) { return (float)Math.Round(f); }

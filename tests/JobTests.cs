@@ -144,6 +144,7 @@ public class JobTests
 		string screen = game.run("wait 3", "show");
 		Assert.StartsWith("GameOverCanvas\nGameOverCanvas/ScoreText: " + score + "\nGameOverCanvas/ColorsText: 2\nGameOverCanvas/ScorePromptText: NEW BEST SCORE\n", screen);
 		Assert.Equal(new byte[] {137, 80, 78, 71}, File.ReadAllBytes(Path.Combine(game.folder, "MyFinalBoard.png")).Take(4));
+		Assert.DoesNotContain("out of bounds", game.log);
 		ProgressController progress = Game.globals.progressController;
 		Assert.Equal(score, progress.progress.getLeaderBoard("Progressive").Single().score);
 		Assert.Equal(score, progress.progress.bestScore);
