@@ -39,11 +39,11 @@ public class GridController : MonoBehaviour {
 	private List<GameObject> edgeDecorations = new List<GameObject>();
 
 	public void init () {
-		Globals.instance.ec.registerDelegate ("GameStateChanged", new EventController.EventHandler(handleGameStateChanged));
-		Globals.instance.ec.registerDelegate ("KeyPressed", new EventController.EventHandler(handleKeyPressed));
-		Globals.instance.ec.registerDelegate ("InitGrid", new EventController.EventHandler(handleInitGrid));
-		Globals.instance.ec.registerDelegate ("GamePaused", new EventController.EventHandler(handleGamePaused));
-		Globals.instance.ec.registerDelegate ("GameUnpaused", new EventController.EventHandler(handleGameUnpaused));
+		Globals.instance.ec.registerDelegate ("GameStateChanged", handleGameStateChanged);
+		Globals.instance.ec.registerDelegate ("KeyPressed", handleKeyPressed);
+		Globals.instance.ec.registerDelegate ("InitGrid", handleInitGrid);
+		Globals.instance.ec.registerDelegate ("GamePaused", handleGamePaused);
+		Globals.instance.ec.registerDelegate ("GameUnpaused", handleGameUnpaused);
 		defaultWidth = width;
 		defaultHeight = height;
 		Globals.instance.ec.eventOccured ("InitGrid", null);
@@ -78,7 +78,7 @@ public class GridController : MonoBehaviour {
 
 		// The truncating cast rounds down, so with the default 2x2 board and a fill of 0.1 this
 		// gives (int)0.4 = 0 starting cubes, and firstCube stays null.
-		int initCubes = (int)((float)width * (float)height * initFillPercent);
+		int initCubes = (int)(width * height * initFillPercent);
 		firstCube = null;
 		for (int x = 0; x < initCubes; x ++) {
 			addRandomCube(true);
